@@ -24,9 +24,9 @@ namespace copy2execute
             String CurProPath = Process.GetCurrentProcess().MainModule.FileName;
             // The config file name is resolved next to this executable, not in the working
             // directory.
-            CurProPath = CurProPath.Substring(0, CurProPath.LastIndexOf("\\"));
-            ConfigPath = CurProPath + "\\" + ConfigPath;//配置文件路径
-            CurProPath = CurProPath.Substring(0, CurProPath.LastIndexOf("\\")) + "\\";
+            CurProPath = CurProPath.Substring(0, CurProPath.LastIndexOf(Path.DirectorySeparatorChar));
+            ConfigPath = CurProPath + Path.DirectorySeparatorChar + ConfigPath;//配置文件路径
+            CurProPath = CurProPath.Substring(0, CurProPath.LastIndexOf(Path.DirectorySeparatorChar)) + Path.DirectorySeparatorChar;
 
             Console.WriteLine("参数列表：{0}    {1}    {2}    {3}    {4}    {5}", Name, PlatformToolset, Configuration, Platform, End, ConfigPath);
             if (!File.Exists(ConfigPath))
@@ -45,7 +45,7 @@ namespace copy2execute
             }
             string Exepath = file.ReadLine();
             if (Exepath != null)
-                Exepath += "\\sys";
+                Exepath += Path.DirectorySeparatorChar + "sys";
             else
             {
                 Console.WriteLine(ConfigPath + "文件错误。");
@@ -74,13 +74,13 @@ namespace copy2execute
             // folder.
             if (String.Compare(Platform, "x64", true) == 0)
                 Exepath += "x64";
-            Exepath += "\\";
+            Exepath += Path.DirectorySeparatorChar;
 
             // [Release]-[Win32]-[v110]-[]-[]
-            String fPath = String.Format("{0}\\[{1}]-[{2}]-[{3}]\\{4}{5}", CurProPath, Configuration, Platform, PlatformToolset, Name, End);
+            String fPath = String.Format("{0}{6}[{1}]-[{2}]-[{3}]{6}{4}{5}", CurProPath, Configuration, Platform, PlatformToolset, Name, End, Path.DirectorySeparatorChar);
             // Build outputs may sit in a folder named with two trailing empty bracket pairs, for
             // example "[Release]-[Win32]-[v110]-[]-[]". Both layouts are tried.
-            String fPath1 = String.Format("{0}\\[{1}]-[{2}]-[{3}]-[]-[]\\{4}{5}", CurProPath, Configuration, Platform, PlatformToolset, Name, End);
+            String fPath1 = String.Format("{0}{6}[{1}]-[{2}]-[{3}]-[]-[]{6}{4}{5}", CurProPath, Configuration, Platform, PlatformToolset, Name, End, Path.DirectorySeparatorChar);
 
             // The target folder must already exist. Nothing is created here.
             if (!Directory.Exists(Exepath))
