@@ -34,7 +34,7 @@ namespace copy2execute
                 Console.WriteLine(ConfigPath + "文件未找到。");
                 return;
             }
-            StreamReader file = new StreamReader(ConfigPath);
+            using StreamReader file = new StreamReader(ConfigPath);
             // The first line of the config file is the root of the build output folders. The
             // second line is the host application's folder.
             CurProPath = file.ReadLine();
@@ -94,9 +94,9 @@ namespace copy2execute
 
             if (isExist && isExist1)
             {
-                DateTime proDir = File.GetCreationTime(CurProPath);
+                DateTime proDir = File.GetCreationTime(fPath);
                 DateTime pDir = File.GetCreationTime(fPath1);
-                if (proDir >= pDir)
+                if (proDir <= pDir)
                     CurProPath = fPath1;
                 else
                     CurProPath = fPath;

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace copy2execute.Tests
@@ -69,6 +70,21 @@ namespace copy2execute.Tests
             Run(ConfigLines, "Plug", toolset, "Release", platform, ".dll");
 
             Assert.True(File.Exists(Path.Combine(Root, "host", sys, "Plug.dll")));
+        }
+
+        [Fact]
+        public void CopiesNewerOfBothLayouts()
+        {
+            Build("[Release]-[Win32]-[v110]", "sys20");
+            File.WriteAllText(Path.Combine(Root, "out", "[Release]-[Win32]-[v110]", "Plug.dll"), "old build");
+            String newer = Path.Combine(Root, "out", "[Release]-[Win32]-[v110]-[]-[]");
+            Directory.CreateDirectory(newer);
+            Thread.Sleep(100);
+            File.WriteAllText(Path.Combine(newer, "Plug.dll"), "new build");
+
+            Run(ConfigLines, "Plug", "v110", "Release", "Win32", ".dll");
+
+            Assert.Equal("new build", File.ReadAllText(Path.Combine(Root, "host", "sys20", "Plug.dll")));
         }
 
         [Fact]
