@@ -94,9 +94,9 @@ namespace copy2execute
 
             if (isExist && isExist1)
             {
-                DateTime proDir = File.GetCreationTime(fPath);
-                DateTime pDir = File.GetCreationTime(fPath1);
-                if (proDir <= pDir)
+                DateTime createTime = File.GetCreationTime(fPath);
+                DateTime createTime1 = File.GetCreationTime(fPath1);
+                if (createTime <= createTime1)
                     CurProPath = fPath1;
                 else
                     CurProPath = fPath;
