@@ -77,10 +77,9 @@ namespace copy2execute.Tests
         {
             Build("[Release]-[Win32]-[v110]", "sys20");
             File.WriteAllText(Path.Combine(Root, "out", "[Release]-[Win32]-[v110]", "Plug.dll"), "old build");
-            String newer = Path.Combine(Root, "out", "[Release]-[Win32]-[v110]-[]-[]");
-            Directory.CreateDirectory(newer);
+            Directory.CreateDirectory(Path.Combine(Root, "out", "[Release]-[Win32]-[v110]-[]-[]"));
             Thread.Sleep(100);
-            File.WriteAllText(Path.Combine(newer, "Plug.dll"), "new build");
+            Build("[Release]-[Win32]-[v110]-[]-[]", "sys20");
 
             Run(ConfigLines, "Plug", "v110", "Release", "Win32", ".dll");
 
